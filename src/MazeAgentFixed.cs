@@ -46,9 +46,8 @@ public class MazeAgentFixed : Agent
         // floored at 1 so the division below never hits zero.
         int   decPeriod  = requester ? Mathf.Max(1, requester.DecisionPeriod) : 1;
         float decisionHz = fixedHz / decPeriod;           // 5 Hz si Period = 10
-        // Converts the time limit into decisions, e.g. 600 s at 50 Hz with period 10 gives 600 * 5
-        // = 3000 steps.
-        MaxStep = Mathf.CeilToInt(episodeTimeLimit * decisionHz);
+        // In physics steps: 600 s at 5 Hz gives 3000 decisions of 10 steps.
+        MaxStep = Mathf.CeilToInt(episodeTimeLimit * decisionHz) * decPeriod;
     }
 
     public override void OnEpisodeBegin() {
@@ -123,8 +122,7 @@ public class MazeAgentFixed : Agent
         else
             timeSinceProgress += Time.fixedDeltaTime;
 
-        // Only counts time while decisions arrive, so the timer advances by one physics step per
-        // decision regardless of DecisionPeriod.
+        // Actions repeat at each physics step between decisions, so this counts real time.
         if (timeSinceProgress > noProgressTimeLimit) {
             AddReward(-0.2f);
             EndEpisode();

@@ -10,9 +10,10 @@ namespace Unity.MLAgents
 	{
 		public int MaxStep;
 		public int StepCount { get; private set; }
-		public int NumContinuousActions; // set by the scene, as behaviour parameters would
+		public int NumContinuousActions; // set by the scene
 		public List<float> LastObservations, EpisodeRewards = new(); // what a trainer gets
 		float reward;
+		ActionBuffers actions;
 
 		public virtual void Initialize() { }
 		public virtual void OnEpisodeBegin() { }
@@ -37,9 +38,13 @@ namespace Unity.MLAgents
 			var sensor = new VectorSensor();
 			CollectObservations(sensor);
 			LastObservations = sensor.observations;
-			var actions = new ActionBuffers { ContinuousActions = new ActionSegment<float> { Array = new float[NumContinuousActions] } };
+			actions = new ActionBuffers { ContinuousActions = new ActionSegment<float> { Array = new float[NumContinuousActions] } };
 			Heuristic(in actions);
-			StepCount++; // first, so that an episode the actions end starts from 0
+			RequestAction();
+		}
+
+		public void RequestAction() {
+			StepCount++; // first: an episode the actions end starts from 0
 			OnActionReceived(actions);
 			if (MaxStep > 0 && StepCount >= MaxStep)
 				EndEpisode();
@@ -54,6 +59,8 @@ namespace Unity.MLAgents
 		void FixedUpdate() {
 			if (fixedStep++ % Mathf.Max(1, DecisionPeriod) == 0)
 				GetComponent<Agent>().RequestDecision();
+			else
+				GetComponent<Agent>().RequestAction();
 		}
 	}
 }

@@ -27,7 +27,7 @@ public class MazeTests
 	[Fact]
 	public void SetUp() {
 		var agent = Scene();
-		Assert.Equal(3000, agent.MaxStep);
+		Assert.Equal(30000, agent.MaxStep);
 		Assert.Equal(RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ, agent.GetComponent<Rigidbody>().constraints);
 		Assert.Equal(30000, Scene(null).MaxStep);
 		Assert.Equal(30000, Scene(0).MaxStep);
@@ -71,7 +71,7 @@ public class MazeTests
 		agent.RequestDecision();
 		Near(new(3.5f, -1, 0), rb.linearVelocity);
 		Assert.Equal(-System.MathF.PI / 2, rb.angularVelocity.y, 5);
-		Assert.Equal(-2f / 3000 + 0.02f * 0.5f, agent.GetCumulativeReward(), 5);
+		Assert.Equal(-2f / 30000 + 0.02f * 0.5f, agent.GetCumulativeReward(), 5);
 	}
 
 	[Fact]
@@ -83,7 +83,7 @@ public class MazeTests
 			agent.transform.position = new(0, 0, z);
 			agent.RequestDecision();
 		}
-		Assert.Equal(-6f / 3000 + 0.02f * 0.23f - 0.2f, Assert.Single(agent.EpisodeRewards), 5);
+		Assert.Equal(-6f / 30000 + 0.02f * 0.23f - 0.2f, Assert.Single(agent.EpisodeRewards), 5);
 	}
 
 	[Fact]
@@ -92,16 +92,16 @@ public class MazeTests
 		agent.gameObject.SendMessage("OnTriggerEnter", Tagged("Wall"));
 		Assert.Empty(agent.EpisodeRewards);
 		agent.gameObject.SendMessage("OnTriggerEnter", Tagged("Goal"));
-		Assert.Equal(2f - 1f / 3000, Assert.Single(agent.EpisodeRewards), 5);
+		Assert.Equal(2f - 1f / 30000, Assert.Single(agent.EpisodeRewards), 5);
 	}
 
 	[Fact]
 	public void Wall() {
 		var agent = Scene();
 		agent.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = Tagged("Goal") });
-		Assert.Equal(-1f / 3000, agent.GetCumulativeReward());
+		Assert.Equal(-1f / 30000, agent.GetCumulativeReward());
 		agent.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = Tagged("Wall") });
-		Assert.Equal(-1f / 3000 - 0.02f, agent.GetCumulativeReward(), 5);
+		Assert.Equal(-1f / 30000 - 0.02f, agent.GetCumulativeReward(), 5);
 	}
 
 	[Fact]
